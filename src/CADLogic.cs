@@ -1,10 +1,8 @@
 using UnityEngine;
 using CAD.CAD_Plugin.Scripts;
-using CAD.Ubercad.Cabinet.Scripts;
 
 using System.IO;
 
-using Win32;
 
 using ClipperLib;
 
@@ -12,7 +10,6 @@ using System;
 
 using Newtonsoft.Json;
 
-using MyDebug;
 
 using RALMEREL;
 
@@ -21,7 +18,6 @@ using RALMEREL;
 
 
 
-using UnityEngine.UI;
 
 [Serializable]
 public class CADLogic : MonoBehaviour

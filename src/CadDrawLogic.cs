@@ -3,7 +3,6 @@ using System.Collections;
 
 
 using CAD.CAD_Plugin.Scripts;
-using DG.Tweening;
 using UnityEngine;
 
 [Serializable]
