@@ -4,9 +4,7 @@ using Poly2Tri;
 using Poly2Tri.Triangulation;
 using Poly2Tri.Triangulation.Delaunay;
 using System.Linq;
-using Poly2Tri.Triangulation.Sets;
 using Poly2Tri.Triangulation.Polygon;
-using Poly2Tri.Utility;
 using System;
 using ClipperLib;
 
@@ -163,6 +161,8 @@ public class GraphUtils
                             polygonSet.Remove(polygonSet[po2]);
 							polygonfatherpoint.Remove (polygonfatherpoint [po2]);
 							fatherpointts.Remove (fatherpointts [po2]);
+							// p1 sat after p2, so it moved down one place.
+							po1--;
 						} else {
 							Debug.Log ("p1:"+p1+"  p2:"+p2+" p1 removed");
 							polygonSet.Remove (polygonSet [po1]);
