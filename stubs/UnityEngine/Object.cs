@@ -119,7 +119,7 @@ namespace UnityEngine
             t.gameObject.components.OfType<T>().Concat(t.children.SelectMany(c => Descend<T>(c)));
 
         /// <summary>A copy for a cloned GameObject: the same field values, a new owner.</summary>
-        internal virtual Component Copy()
+        internal Component Copy()
         {
             var copy = (Component)MemberwiseClone();
             if (copy is MonoBehaviour behaviour) behaviour.started = false;

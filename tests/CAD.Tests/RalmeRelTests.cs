@@ -58,6 +58,8 @@ namespace CAD.Tests
                 Assert.Equal(face.face == "S" ? 6 : 7, face.operations.series.Count);
                 var corners = face.face == "3" ? 8 : 4;
                 Assert.All(face.operations.series, s => Assert.Equal(corners, s.Series.Select(p => p.position).Distinct().Count()));
+                // Edges along z are sampled up to their far end too.
+                if (face.face == "L") Assert.Contains(face.operations.Extras, e => e.name == "E" && e.localPosition.z > .49f && e.localPosition.z < .499f);
             }
 
             while (Logic.jsonLoaded < 1) FrameLoop.RunFrame();

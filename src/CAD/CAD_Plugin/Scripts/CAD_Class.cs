@@ -879,6 +879,7 @@ namespace CAD.CAD_Plugin.Scripts
                             break;
                         default:
                             myOffset.z = .005f;
+                            starter = first.transform.localPosition.z;
                             ender =end.transform.localPosition.z;
                             break;
                     }
