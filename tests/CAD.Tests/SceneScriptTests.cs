@@ -13,7 +13,8 @@ namespace CAD.Tests
             var resizer = new GameObject("resizer").AddComponent<ModelResizer>();
             resizer.url = "file://" + ProgramTests.ExampleOrder;
 
-            for (var frame = 0; frame < 100000 && resizer.Root == null; frame++) FrameLoop.RunFrame();
+            var until = System.DateTime.Now.AddSeconds(30);
+            while (resizer.Root == null && System.DateTime.Now < until) FrameLoop.RunFrame();
 
             // Wardrobe A is 0.6 wide, 0.8 high and 0.5 deep: (-0.6, 0.8, 10.5) at a tenth of the size.
             var position = resizer.transform.position;
