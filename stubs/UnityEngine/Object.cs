@@ -33,7 +33,7 @@ namespace UnityEngine
         public static GameObject Instantiate(GameObject original) => original.Clone(null);
 
         public static T FindObjectOfType<T>() where T : Component =>
-            GameObject.all.Where(g => g).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
+            GameObject.all.Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
 
         /// <summary>Destroys the object now: a GameObject with its children and components.</summary>
         internal virtual void DestroyNow() => destroyed = true;
