@@ -93,6 +93,9 @@ public class CADLogic : MonoBehaviour
             AllJsonCompleted();
         else
         {
+            // This JSON's hidden cabinet and face components are released before the next loads.
+            Destroy(origRoot.gameObject);
+            foreach (var face in new[] { _frontFace, _structFace, _topFace, _leftFace, _3dFace }) Destroy(face);
             commandLine.LoadAllCads(jsonLoaded);
         }
     }
@@ -123,8 +126,8 @@ public class CADLogic : MonoBehaviour
         // The loaded cabinet is hidden; the faces draw from it without showing the source model.
         origRoot.gameObject.SetActive(false);
 
-        // New components are added on every Reset, so each JSON adds five more CadDrawLogic
-        // instances to this object.
+        // New components are added on every Reset; the previous JSON's five are destroyed when it
+        // completes.
         _frontFace = gameObject.AddComponent<CadDrawLogic>();
         _structFace = gameObject.AddComponent<CadDrawLogic>();
         _topFace = gameObject.AddComponent<CadDrawLogic>();

@@ -14,9 +14,15 @@ public class ModelResizer : MonoBehaviour
 
     private IEnumerator Start()
     {
-        WWW www = new WWW(url);
+        using WWW www = new WWW(url);
 
         yield return www;
+
+        if (www.error != null)
+        {
+            Debug.LogError(www.error);
+            yield break;
+        }
 
         Root = new RalmeRelModel().LoadCADCabinet(www.text);
 

@@ -25,7 +25,7 @@ namespace RALMEREL
         public GameObject BoxGeometry(float width, float height, float depth, string name, Material material, bool collider)
         {
             var box = new GameObject(name);
-            box.AddComponent<MeshFilter>().mesh = new Mesh { vertices = Corners };
+            box.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = Corners };
             box.AddComponent<MeshRenderer>().material = material;
             if (collider) box.AddComponent<BoxCollider>();
             box.transform.localScale = new Vector3(width, height, depth);

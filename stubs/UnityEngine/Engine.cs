@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
@@ -98,26 +99,33 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Downloads an http(s) or file:// URL in the background.</summary>
-    public class WWW
+    /// <summary>Downloads an http(s) or file:// URL in the background; Dispose cancels a pending download.</summary>
+    public class WWW : IDisposable
     {
         private static readonly HttpClient client = new HttpClient();
+        private readonly CancellationTokenSource cancel = new CancellationTokenSource();
         private readonly Task<string> download;
 
         public WWW(string url)
         {
-            download = Fetch(url);
+            download = Fetch(url, cancel.Token);
         }
 
-        private static async Task<string> Fetch(string url)
+        private static async Task<string> Fetch(string url, CancellationToken token)
         {
             var uri = new Uri(url);
-            return uri.IsFile ? await File.ReadAllTextAsync(uri.LocalPath) : await client.GetStringAsync(uri);
+            return uri.IsFile ? await File.ReadAllTextAsync(uri.LocalPath, token) : await client.GetStringAsync(uri, token);
         }
 
         internal bool isDone => download.IsCompleted;
         public string text => download.IsCompletedSuccessfully ? download.Result : "";
         public string error => download.IsFaulted ? download.Exception.InnerException.Message : null;
+
+        public void Dispose()
+        {
+            cancel.Cancel();
+            cancel.Dispose();
+        }
     }
 
     public static class Application
@@ -147,6 +155,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
+        public static void LogError(object message) => Console.Error.WriteLine(message);
 
         // No renderer is rebuilt: debug lines draw nothing.
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }

@@ -34,7 +34,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh mesh;
+        public Mesh sharedMesh;
     }
 
     public class MeshRenderer : Component

@@ -65,5 +65,13 @@ namespace CAD.Tests
             while (Logic.jsonLoaded < 1) FrameLoop.RunFrame();
             Assert.Equal(2, Logic.orderData.orders.Count);
         }
+
+        [Fact]
+        public void TimeCalculateGivesSecondsSinceTheStart()
+        {
+            var commandLine = Logic.GetComponent<CommandLine>();
+            commandLine.startTime = DateTime.Now.Ticks - 25_000_000;
+            Assert.Equal(2.5f, commandLine.TimeCalculate(), 1);
+        }
     }
 }

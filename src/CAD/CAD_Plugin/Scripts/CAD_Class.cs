@@ -296,7 +296,7 @@ namespace CAD.CAD_Plugin.Scripts
         public IEnumerator SetSinglePlankVertices(Transform plank)
         {
             var childrenData = plank.GetComponent<Children_Data>();
-            var myMesh = plank.GetComponent<MeshFilter>().mesh;
+            var myMesh = plank.GetComponent<MeshFilter>().sharedMesh;
             var allPoints = new List<Vector3>();
             var seriesChildren = new List<Transform>();
             // 3D and curved planks use every distinct vertex. Duplicates must match exactly to be
@@ -960,6 +960,7 @@ namespace CAD.CAD_Plugin.Scripts
                             break;
                         default:
                             myOffset.z = .005f;
+                            starter = first.transform.localPosition.z;
                             ender =end.transform.localPosition.z;
                             break;
                     }
