@@ -267,8 +267,8 @@ namespace CAD.CAD_Plugin.Scripts
 
         public void CheckPoint()
         {
-            CADOperations cADOperations = new CADOperations();
-            lookingAt = cADOperations.See(transform, target);
+            CADOperations operations = new CADOperations();
+            lookingAt = operations.See(transform, target);
 
             // A point is kept only when the first thing the line hits is "HENRY"; a hit on
             // anything else, or no hit at all, destroys it.
@@ -300,7 +300,6 @@ namespace CAD.CAD_Plugin.Scripts
         {
             var startPoint = point.position;
             var endPoint = target.position;
-            var direction = endPoint - startPoint;
 
             if (Physics.Linecast(startPoint, endPoint, out RaycastHit hit))
             {
@@ -315,7 +314,6 @@ namespace CAD.CAD_Plugin.Scripts
         {
             var startPoint = point.position;
             var endPoint = target;
-            var direction = endPoint - startPoint;
 
             if (Physics.Linecast(startPoint, endPoint, out RaycastHit hit))
             {
@@ -353,7 +351,6 @@ namespace CAD.CAD_Plugin.Scripts
         {
             var startPoint = point.position;
             var endPoint = target.position;
-            var direction = endPoint - startPoint;
 
             if (Physics.Linecast(startPoint, endPoint, out RaycastHit hit))
             {
