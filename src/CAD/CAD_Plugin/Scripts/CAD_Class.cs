@@ -69,7 +69,7 @@ namespace CAD.CAD_Plugin.Scripts
             // from the same timer.
             var page = new Pages(cabNow) { Data = { Cabinet_Time = myLogic.commandLine.TimeCalculate() } };
             // Fresh lists for each cabinet, so lines from one cabinet never reach the next page.
-            SetThis();
+            ResetOperations();
             WB = allWbs[cabNow];
             var meshes = GetMeshes(WB);
             SetWb(WB, page);
@@ -549,7 +549,7 @@ namespace CAD.CAD_Plugin.Scripts
         /// </summary>
         public List<List<GameObject>> SplitList(List<GameObject> oldList)
         {
-            var five = new List<List<GameObject>>();
+            var pairs = new List<List<GameObject>>();
             var first = 0;
             if (oldList.Count >= 1)
             {
@@ -582,7 +582,7 @@ namespace CAD.CAD_Plugin.Scripts
                                         oldList[first],
                                         oldList[i]
                                     };
-                                    five.Add(group);
+                                    pairs.Add(group);
                                 }
                             }
                         }
@@ -617,7 +617,7 @@ namespace CAD.CAD_Plugin.Scripts
                                             oldList[first],
                                             oldList[i - 1]
                                         };
-                                        five.Add(group);
+                                        pairs.Add(group);
                                     }
                                 }
                             }
@@ -649,29 +649,29 @@ namespace CAD.CAD_Plugin.Scripts
                                     // Setting first to -1 closes the current run, so the next live
                                     // entry after a gap opens a new one.
                                     first = -1;
-                                    five.Add(group);
+                                    pairs.Add(group);
                                 }
                             }
                     }
             }
 
             {
-                var elements = five.Count;
+                var elements = pairs.Count;
                 for (var i = 0; i < elements; i++)
                 {
-                    var li = five[i];
+                    var li = pairs[i];
 
                     // A run of a single live entry gives a pair with the same start and end. It
                     // draws nothing, so it is dropped.
                     if (li[0] == li[1])
                     {
-                        five[i] = null;
+                        pairs[i] = null;
                         continue;
                     }
 
                     if (li[0] == null || li[1] == null)
                     {
-                        five[i] = null;
+                        pairs[i] = null;
                         continue;
                     }
                     else
@@ -702,8 +702,8 @@ namespace CAD.CAD_Plugin.Scripts
 
             // Dropped pairs were set to null above so the index loop stayed stable. They are
             // removed only now.
-            five.RemoveAll(item => item == null);
-            return five;
+            pairs.RemoveAll(item => item == null);
+            return pairs;
         }
 
         private IEnumerator FindLookingPointsAndDrawExtras(List<Transform> CurrentPoints, string partType)
@@ -1161,7 +1161,7 @@ namespace CAD.CAD_Plugin.Scripts
             }
         }
 
-        private void SetThis()
+        private void ResetOperations()
         {
             // Replaced, not cleared, so any list a finished coroutine still holds stays as it was.
             operations.series = new List<CADSeries>();
