@@ -405,8 +405,8 @@ namespace CAD.CAD_Plugin.Scripts
                     // page.width 0.6, the x offset is 960 - (248 + 30) = 682. With page.height 0.8
                     // on a 1080-high screen, the y offset is 20 - 540 = -520.
                     var offset = new Vector2(
-                        (Screen.width / 2) - ((248) + ((page.width * 50))),
-                        (page.height * 25) - (Screen.height / 2f));
+                        Screen.width / 2 - (248 + page.width * 50),
+                        page.height * 25 - Screen.height / 2f);
                     start2D += offset;
                     end2D += offset;
                 }
@@ -1106,14 +1106,12 @@ namespace CAD.CAD_Plugin.Scripts
 
                     var sizeX = new Label { text = width.ToString(), textPos = new[] { (maxX + minX) / 2, maxY } };
                     var sizeY = new Label { text = height.ToString(), textPos = new[] { maxX + 31, (maxY + minY) / 2 } };
-                    DimensionLines line_y;
-
                     // The width line sits 20.625 past maxY, and the height line 31 past maxX. Both
                     // span the page bounds from the projected lines.
                     var line_x = new DimensionLines
                         { sizeInfo = sizeX, start = new[] { minX, maxY + 20.625f }, end = new[] { maxX, maxY + 20.625f } };
 
-                    line_y = new DimensionLines
+                    var line_y = new DimensionLines
                         { sizeInfo = sizeY, start = new[] { maxX + 31, minY }, end = new[] { maxX + 31, maxY } };
 
                     dimension.DimensionLines.Add(line_y);
