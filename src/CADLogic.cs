@@ -61,7 +61,7 @@ public class CADLogic : MonoBehaviour
         // assumed to line up with models[i] and with the same page in every other face.
         int wbpart = _frontFace.JsonData.Pages.Count;
         jsonLoaded++;
-        print("Total " + wbpart + " wb" + "s in json " + jsonLoaded);
+        print("Total " + wbpart + " wbs in json " + jsonLoaded);
         for (int i = 0; i < wbpart; i++)
         {
             Orders order = new Orders();

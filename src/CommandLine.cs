@@ -169,7 +169,7 @@ public class CommandLine : MonoBehaviour
     {
         // Ticks are 100 ns, so dividing by 10^7 gives seconds rounded to two places; 25,000,000
         // ticks gives 2.5.
-        return (float)Math.Round(((DateTime.Now.Ticks - startTime) / 10000f / 1000f), 2);
+        return (float)Math.Round((DateTime.Now.Ticks - startTime) / 10000f / 1000f, 2);
     }
 
 
